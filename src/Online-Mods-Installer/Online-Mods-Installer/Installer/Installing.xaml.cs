@@ -25,10 +25,44 @@ namespace DradaLix
         private JObject downloadChangedEvent;
         private Timer timer;
 
-        internal Installing window;
-        internal StackPanel CheckingPanel;
-        internal Image loadingImage;
-        internal Label bottomText;
+        // Запуск установщика
+        public Installing()
+        {
+            this.InitializeComponent();
+            Logs.ClearLog("installer");
+            this.appFolder = Environment.ExpandEnvironmentVariables("%AppData%") + "\\IxveBex";
+            this.timer = new Timer();
+            this.DownloadApp();
+        }
+
+        // Текст статуса
+        private void text(string status)
+        {
+            this.bottomText.Content = status;
+        }
+
+        // Плавное изменение ширины элемента
+        private void SmoothlyAnimateWidth(FrameworkElement element, double width, TimeSpan duration)
+        {
+            DoubleAnimation animation = new DoubleAnimation
+            {
+                To = width,
+                Duration = duration,
+                EasingFunction = new CustomEasingFunction()
+            };
+            element.BeginAnimation(FrameworkElement.WidthProperty, animation);
+        }
+
+        // Обновление полосы загрузки (по таймеру)
+        private void changeDownloadProgress(object sender, ElapsedEventArgs e)
+        {
+            int progress = (int)this.downloadChangedEvent["Progress"];
+            if (progress != this.dwnProgress)
+            {
+                this.dwnProgress = progress;
+                this.Dispatcher.Invoke(() => this.SmoothlyAnimateWidth(this.loadingImage, progress, TimeSpan.FromSeconds(1.0)));
+            }
+        }
 
         // Функция скачивания IxveBex Mods
         private async void DownloadApp()
