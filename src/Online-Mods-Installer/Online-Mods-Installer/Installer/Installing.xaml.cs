@@ -68,7 +68,16 @@ namespace DradaLix
         private async void DownloadApp()
         {
             Logs.Log("INFO", "Getting application version from server...", "installer");
-            this.serverVersion = new WebClient().DownloadString("https://updates.example/mods/app-update/version.txt");
+            try
+            {
+                this.serverVersion = await new WebClient().DownloadStringTaskAsync("https://updates.example/mods/app-update/version.txt");
+            }
+            catch (Exception ex)
+            {
+                Logs.CreateCrashLog("Description", "Getting application version from server", ex.Message);
+                text("Не удалось получить версию приложения");
+                return;
+            }
             Logs.Log("INFO", "Application version has been received (" + this.serverVersion + ")", "installer");
             using (var wc = new WebClient())
             {
@@ -101,6 +110,13 @@ namespace DradaLix
         // Окончание установки
         private async void wc_dwnComplete(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Logs.CreateCrashLog("Description", "Downloading application", e.Error.Message);
+                text("Не удалось скачать приложение");
+                return;
+            }
+
             await Task.Delay(1500);
 
             text("Устанавливаем приложение");
