@@ -40,8 +40,7 @@ namespace DradaLix.Main
             {
                 string localAppData = Environment.ExpandEnvironmentVariables("%AppData%");
                 string filePath = localAppData + "\\IxveBex\\Session Storage\\" + fileName + ".log";
-                DateTime now = DateTime.Now;
-                File.AppendAllText(filePath, string.Format("\n[{0}: {1}] {2}", logType, (object)now, logText));
+                File.AppendAllText(filePath, string.Format("\n[{0}: {1}] {2}", logType, DateTime.Now, logText));
             }
             catch
             {
