@@ -14,17 +14,17 @@ namespace DradaLix.Main
         {
             try
             {
-                string localAppData = Environment.ExpandEnvironmentVariables("%AppData%");
-                string filePath = localAppData + "\\IxveBex\\Session Storage\\" + fileName + ".log";
+                string appData = Environment.ExpandEnvironmentVariables("%AppData%");
+                string filePath = appData + "\\IxveBex\\Session Storage\\" + fileName + ".log";
 
-                if (Directory.Exists(localAppData + "\\IxveBex\\Session Storage"))
+                if (Directory.Exists(appData + "\\IxveBex\\Session Storage"))
                 {
                     File.WriteAllText(filePath, "");
                     File.AppendAllText(filePath, "--- IxveBex Mods | Log file ---\n");
                 }
                 else
                 {
-                    Directory.CreateDirectory(localAppData + "\\IxveBex\\Session Storage");
+                    Directory.CreateDirectory(appData + "\\IxveBex\\Session Storage");
                     File.AppendAllText(filePath, "--- IxveBex Mods | Log file ---\n");
                 }
             }
@@ -38,8 +38,8 @@ namespace DradaLix.Main
         {
             try
             {
-                string localAppData = Environment.ExpandEnvironmentVariables("%AppData%");
-                string filePath = localAppData + "\\IxveBex\\Session Storage\\" + fileName + ".log";
+                string appData = Environment.ExpandEnvironmentVariables("%AppData%");
+                string filePath = appData + "\\IxveBex\\Session Storage\\" + fileName + ".log";
                 File.AppendAllText(filePath, string.Format("\n[{0}: {1}] {2}", logType, DateTime.Now, logText));
             }
             catch
@@ -55,21 +55,21 @@ namespace DradaLix.Main
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
                 DateTime today = DateTime.Now;
 
-                string localAppData = Environment.ExpandEnvironmentVariables("%AppData%");
-                string desktop = localAppData + "\\IxveBex\\Crash Reports\\" + today.ToString().Replace(":", "-") + ".log";
+                string appData = Environment.ExpandEnvironmentVariables("%AppData%");
+                string filePath = appData + "\\IxveBex\\Crash Reports\\" + today.ToString().Replace(":", "-") + ".log";
 
-                if (Directory.Exists(localAppData + "\\IxveBex\\Crash Reports"))
+                if (Directory.Exists(appData + "\\IxveBex\\Crash Reports"))
                 {
-                    File.WriteAllText(desktop, "");
-                    File.AppendAllText(desktop, "--- IxveBex Mods | Crash report ---");
+                    File.WriteAllText(filePath, "");
+                    File.AppendAllText(filePath, "--- IxveBex Mods | Crash report ---");
                 }
                 else
                 {
-                    Directory.CreateDirectory(localAppData + "\\IxveBex\\Crash Reports");
-                    File.AppendAllText(desktop, "--- IxveBex Mods | Crash report ---");
+                    Directory.CreateDirectory(appData + "\\IxveBex\\Crash Reports");
+                    File.AppendAllText(filePath, "--- IxveBex Mods | Crash report ---");
                 }
 
-                File.AppendAllText(desktop, string.Concat(new string[]
+                File.AppendAllText(filePath, string.Concat(new string[]
                 {
                     "\n\nTime: ",
                     today.ToString().Replace(" ", ", "),
@@ -78,8 +78,8 @@ namespace DradaLix.Main
                     ": ",
                     description
                 }));
-                File.AppendAllText(desktop, "\n\n" + exception);
-                Process.Start("notepad.exe", desktop);
+                File.AppendAllText(filePath, "\n\n" + exception);
+                Process.Start("notepad.exe", filePath);
             }
             catch (Exception ex)
             {
