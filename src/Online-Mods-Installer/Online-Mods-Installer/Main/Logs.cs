@@ -69,15 +69,7 @@ namespace DradaLix.Main
                     File.AppendAllText(filePath, "--- IxveBex Mods | Crash report ---");
                 }
 
-                File.AppendAllText(filePath, string.Concat(new string[]
-                {
-                    "\n\nTime: ",
-                    today.ToString().Replace(" ", ", "),
-                    "\n",
-                    descriptionType,
-                    ": ",
-                    description
-                }));
+                File.AppendAllText(filePath, "\n\nTime: " + today.ToString().Replace(" ", ", ") + "\n" + descriptionType + ": " + description);
                 File.AppendAllText(filePath, "\n\n" + exception);
                 Process.Start("notepad.exe", filePath);
             }

@@ -7,15 +7,8 @@ namespace DradaLix.Main.Utils
         // Создание ярлыка (Internet Shortcut, .url)
         public static void Create(string name, string folder, string target)
         {
-            File.WriteAllText(folder + "\\" + name + ".url", string.Concat(new string[]
-            {
-                "[InternetShortcut]\r\n",
-                "URL=file:///",
-                target.Replace("\\", "/"),
-                "\r\nIconFile=",
-                target,
-                "\r\nIconIndex=0\r\n"
-            }));
+            File.WriteAllText(folder + "\\" + name + ".url",
+                "[InternetShortcut]\r\nURL=file:///" + target.Replace("\\", "/") + "\r\nIconFile=" + target + "\r\nIconIndex=0\r\n");
         }
     }
 }
